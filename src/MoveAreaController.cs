@@ -9,5 +9,6 @@ public class MoveAreaController : MonoBehaviour {
 
 	void OnPinch (PinchGesture gesture)
 	{
+		transform.localScale += Vector3.one * gesture.Delta * pinchScaleFactor;
 	}
 }

@@ -18,6 +18,7 @@ public class NotificationScript : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
+		SetNotification();
 	}
 	
 	IEnumerator AccessServer()
@@ -62,6 +63,7 @@ public class NotificationScript : MonoBehaviour
     
 	public void SetNotification()
 	{
+		StartCoroutine(AccessServer());
 	}
 	
 	public void NotificationMessage(string message, int hour, bool isRepeatDay)

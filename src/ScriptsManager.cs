@@ -62,6 +62,25 @@ public class ScriptsManager : MonoBehaviour
 		StartCoroutine(CheckInventory());
 		StartCoroutine(AccessServer(serverUrl));
 	}
+	void OnEnable()
+	{
+		EtceteraAndroid.alertButtonClickedEvent += AlertButtonClicked;
+	}
+	void OnDisable()
+	{
+		EtceteraAndroid.alertButtonClickedEvent -= AlertButtonClicked;
+	}
+	void AlertButtonClicked(string button)
+	{
+		if (button == "Quit")
+		{
+			Application.Quit();
+		}
+		else if (button == "Remove")
+		{
+			DeleteButtonOpen();
+		}
+	}
 	void LateUpdate()
 	{
 		if (Input.GetKeyDown(KeyCode.Escape))
@@ -490,7 +509,7 @@ public class ScriptsManager : MonoBehaviour
 				{
 					PlayerPrefs.SetString("LatestIssue", book.folder);
 					PlayerPrefs.SetInt(book.folder + "_Purchased", 1);
-					PlayerPrefs.SetInt(book.folder + "_TotaPages", book.totalPages);
+					PlayerPrefs.SetInt(book.folder + "_TotalPages", book.totalPages);
 					Debug.Log(book.totalPages);
 				}
 				PlayerPrefs.SetString(book.folder + "_Status", book.download_url);
