@@ -47,11 +47,6 @@ public class EventDelegate
 		list.Add(new EventDelegate(call));
 	}
 
-	public static void Add(List<EventDelegate> list, Callback call)
-	{
-		list.Add(new EventDelegate(call));
-	}
-
 	public static void Execute(List<EventDelegate> list)
 	{
 		foreach (EventDelegate d in list.ToArray())
@@ -89,7 +84,6 @@ public class UIToggle : MonoBehaviour
 {
 	public int group;
 	public bool startsActive;
-	public List<EventDelegate> onChange = new List<EventDelegate>();
 	bool state;
 
 	public bool value
@@ -97,19 +91,14 @@ public class UIToggle : MonoBehaviour
 		get { return state; }
 		set
 		{
-			if (state == value)
-			{
-				return;
-			}
 			state = value;
 			if (value && group != 0)
 			{
 				foreach (UIToggle other in Engine.Behaviours().OfType<UIToggle>().Where(t => t != this && t.group == group))
 				{
-					other.value = false;
+					other.state = false;
 				}
 			}
-			EventDelegate.Execute(onChange);
 		}
 	}
 
