@@ -22,7 +22,7 @@ namespace UnityEngine
 		internal static bool Loading;
 		static string nextLevel;
 
-		public static IEnumerable<GameObject> Tree(GameObject go)
+		internal static IEnumerable<GameObject> Tree(GameObject go)
 		{
 			return new[] { go }.Concat(go.transform.children.ToArray().SelectMany(t => Tree(t.gameObject)));
 		}

@@ -118,7 +118,6 @@ public class UIGrid : MonoBehaviour
 	public enum Sorting
 	{
 		None,
-		Alphabetic,
 		ReverseAlphabetic
 	}
 
@@ -145,9 +144,9 @@ public class UIGrid : MonoBehaviour
 
 	public void Reposition()
 	{
-		if (sorting != Sorting.None)
+		if (sorting == Sorting.ReverseAlphabetic)
 		{
-			transform.children.Sort((a, b) => string.CompareOrdinal(a.name, b.name) * (sorting == Sorting.Alphabetic ? 1 : -1));
+			transform.children.Sort((a, b) => string.CompareOrdinal(b.name, a.name));
 		}
 	}
 
