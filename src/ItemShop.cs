@@ -35,6 +35,7 @@ public class ItemShop : MonoBehaviour {
 			Debug.Log("Path:"+path);
 			Debug.Log("SetCover: "+www.error);
 			EtceteraAndroid.showAlert("Error",string.Empty+www.error,"Try refresh the page");
+			www.Dispose();
 
 			yield break;
 		}
@@ -47,6 +48,9 @@ public class ItemShop : MonoBehaviour {
 		if(!sm.CachedCover.ContainsKey(bookname))
 		{
 			sm.CachedCover.Add(bookname,tex);
+		}else
+		{
+			Destroy(tex);
 		}
 		
 		www.Dispose();

@@ -130,9 +130,10 @@ public class Item_Inventory : MonoBehaviour {
 			if (www.error != null)
 			{
 				Debug.Log("Cover Error and Retry: "+www.error);
-				// A failed cover download restarts this coroutine with no limit or delay; this run
-				// still writes the prefs below.
+				// A failed cover download tries again after a wait, in a new run of this coroutine.
+				yield return new WaitForSeconds(5f);
 				StartCoroutine(DownloadAssetBundle(bookname));
+				yield break;
 			}
 			else
 			{
@@ -358,6 +359,7 @@ public class Item_Inventory : MonoBehaviour {
 				cover.mainTexture = www.texture;
 				
 			}
+			www.Dispose();
 		}
 		else
 		{

@@ -29,6 +29,8 @@ public class ScriptsManager : MonoBehaviour
 	XmlNodeList published_year;
 	bool firstDownload = false;
 	string lastBook = string.Empty;
+	IEnumerator previewRoutine;
+	IEnumerator previewImageRoutine;
 	public bool Downloading = false;
 	public GameObject CloseDeleteButton;
 	public GameObject PreviewImagesGO;
@@ -142,6 +144,7 @@ public class ScriptsManager : MonoBehaviour
 		CachedCover.Clear();
 		Data.Clear();
 		CleanCachePreview();
+		firstDownload = false;
 		Resources.UnloadUnusedAssets();
 		StartCoroutine(AccessServer(serverUrl));
 	}
@@ -149,7 +152,10 @@ public class ScriptsManager : MonoBehaviour
 	{
 		foreach (Texture2D tex in CachedPreview)
 		{
-			Destroy(tex);
+			if (tex != ErrorImage)
+			{
+				Destroy(tex);
+			}
 		}
 		CachedPreview.Clear();
 	}
@@ -191,6 +197,7 @@ public class ScriptsManager : MonoBehaviour
 			{
 				//Purchased
 				PlayerPrefs.SetInt(Data[book].folder + "_Purchased", 1);
+				PreviewPurchaseButton.gameObject.GetComponent<UISprite>().spriteName = "GM-Download-Button-1";
 			}
 			else
 			{
@@ -205,13 +212,14 @@ public class ScriptsManager : MonoBehaviour
 		}
 		if (book != lastBook)
 		{
-			StopCoroutine(DownloadPreview(book));
+			StopCoroutine(previewRoutine);
+			StopCoroutine(previewImageRoutine);
 			CleanCachePreview();
-			StartCoroutine(DownloadPreview(book));
+			StartCoroutine(previewRoutine = DownloadPreview(book));
 		}
 		else if (!firstDownload)
 		{
-			StartCoroutine(DownloadPreview(book));
+			StartCoroutine(previewRoutine = DownloadPreview(book));
 			firstDownload = true;
 		}
 		lastBook = book;
@@ -253,6 +261,7 @@ public class ScriptsManager : MonoBehaviour
 			{
 				//Purchased
 				PlayerPrefs.SetInt(Data[book].folder + "_Purchased", 1);
+				PreviewPurchaseButton.gameObject.GetComponent<UISprite>().spriteName = "GM-Download-Button-1";
 			}
 			else
 			{
@@ -267,24 +276,25 @@ public class ScriptsManager : MonoBehaviour
 		}
 		if (book != lastBook)
 		{
-			StopCoroutine(DownloadPreview(book));
+			StopCoroutine(previewRoutine);
+			StopCoroutine(previewImageRoutine);
 			CleanCachePreview();
-			StartCoroutine(DownloadPreview(book));
+			StartCoroutine(previewRoutine = DownloadPreview(book));
 		}
 		else if (!firstDownload)
 		{
-			StartCoroutine(DownloadPreview(book));
+			StartCoroutine(previewRoutine = DownloadPreview(book));
 			firstDownload = true;
 		}
 		lastBook = book;
 	}
 	IEnumerator DownloadPreview(string book)
 	{
-		yield return StartCoroutine(DownloadTemporaryImage(Data[book].preview_url[0], "preview"));
-		yield return StartCoroutine(DownloadTemporaryImage(Data[book].preview_url[1], "preview"));
-		yield return StartCoroutine(DownloadTemporaryImage(Data[book].preview_url[2], "preview"));
-		yield return StartCoroutine(DownloadTemporaryImage(Data[book].preview_url[3], "preview"));
-		yield return StartCoroutine(DownloadTemporaryImage(Data[book].preview_url[4], "preview"));
+		yield return StartCoroutine(previewImageRoutine = DownloadTemporaryImage(Data[book].preview_url[0], "preview"));
+		yield return StartCoroutine(previewImageRoutine = DownloadTemporaryImage(Data[book].preview_url[1], "preview"));
+		yield return StartCoroutine(previewImageRoutine = DownloadTemporaryImage(Data[book].preview_url[2], "preview"));
+		yield return StartCoroutine(previewImageRoutine = DownloadTemporaryImage(Data[book].preview_url[3], "preview"));
+		yield return StartCoroutine(previewImageRoutine = DownloadTemporaryImage(Data[book].preview_url[4], "preview"));
 	}
 	IEnumerator DownloadTemporaryImage(string url, string type)
 	{
@@ -619,7 +629,7 @@ public class ScriptsManager : MonoBehaviour
 	{
 
 		if ((Application.internetReachability != NetworkReachability.NotReachable)
-			|| Data.ContainsKey(PlayerPrefs.GetString("LatestIssue")))
+			&& Data.ContainsKey(PlayerPrefs.GetString("LatestIssue")))
 		{
 			PreviewWindowGo.SetActive(true);
 			string book = PlayerPrefs.GetString("LatestIssue");
@@ -671,13 +681,14 @@ public class ScriptsManager : MonoBehaviour
 			}
 			if (book != lastBook)
 			{
-				StopCoroutine(DownloadPreview(book));
+				StopCoroutine(previewRoutine);
+				StopCoroutine(previewImageRoutine);
 				CleanCachePreview();
-				StartCoroutine(DownloadPreview(book));
+				StartCoroutine(previewRoutine = DownloadPreview(book));
 			}
 			else if (!firstDownload)
 			{
-				StartCoroutine(DownloadPreview(book));
+				StartCoroutine(previewRoutine = DownloadPreview(book));
 				firstDownload = true;
 			}
 			lastBook = book;

@@ -94,6 +94,8 @@ public class JobTests : IDisposable
 		Start("http://127.0.0.1:1");
 		Assert.True(Alerted("Try check your internet connection"));
 		Assert.Empty(sm.Data);
+		Do("tap HomeCover");
+		Assert.True(Alerted("Your internet is not connected"));
 	}
 
 	[Fact]
@@ -129,6 +131,11 @@ public class JobTests : IDisposable
 		Assert.Equal(AnimationOrTween.Direction.Reverse, sm.PreviewImagesGO.GetComponent<TweenScale>().direction);
 		Do("tap Preview/CloseButton");
 		Assert.False(Shows("Preview"));
+
+		// Another issue's preview while this one's images still load: only the last issue's five stay.
+		Program.Find(Latest + "/Cover").SendMessage("OnClick");
+		Do("tap talrara2026_11/Cover");
+		Assert.Equal(5, sm.CachedPreview.Count);
 	}
 
 	[Fact]
@@ -147,7 +154,15 @@ public class JobTests : IDisposable
 	public void FreeIssue_AddedOnceWithCoverAndBundleDetails()
 	{
 		Start();
-		Do("tap " + Latest + "/PurchaseButton", "tap " + Latest + "/PurchaseButton");
+		string cover = sm.Data[Latest].cover_url;
+		sm.Data[Latest].cover_url += ".missing";
+		Do("tap " + Latest + "/PurchaseButton");
+		Assert.False(Get<Item_Inventory>("CollectionGrid/" + Latest).downloadFinish);
+		Assert.InRange(log.ToString().Split("Cover Error and Retry").Length - 1, 1, 9);
+		sm.Data[Latest].cover_url = cover;
+		Engine.RunUntilIdle();
+		Assert.True(File.Exists(Path.Combine(data, Latest + ".jpg")));
+		Do("tap " + Latest + "/PurchaseButton");
 		Assert.Equal(new[] { Latest }, sm.Inventory);
 		Assert.Equal(1, sm.CollectionGrid.transform.childCount);
 		Assert.Equal("G2026_12", Get<UILabel>("CollectionGrid/" + Latest + "/Title").text);
@@ -310,11 +325,13 @@ public class JobTests : IDisposable
 	{
 		Start();
 		Texture2D cover = sm.CachedCover[Latest];
-		Do("tap RefreshButton");
+		Do("tap talrara2026_11/Cover", "tap Preview/CloseButton", "tap RefreshButton");
 		Assert.False(cover);
 		Assert.Equal(3, sm.CachedCover.Count);
 		Assert.Equal(2, sm.YearGrid.transform.childCount);
 		Assert.Equal(2, Program.Find("2026_parent/Grid").transform.childCount);
+		Do("tap talrara2026_11/Cover");
+		Assert.Equal(5, sm.CachedPreview.Count);
 	}
 
 	[Fact]
