@@ -34,7 +34,7 @@ public class ItemShop : MonoBehaviour {
 		{
 			Debug.Log("Path:"+path);
 			Debug.Log("SetCover: "+www.error);
-			EtceteraAndroid.showAlert("Error",string.Empty+www.error,"Try refresh the page");
+			EtceteraAndroid.showAlert("Error",www.error,"Try refresh the page");
 			www.Dispose();
 
 			yield break;

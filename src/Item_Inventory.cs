@@ -138,8 +138,7 @@ public class Item_Inventory : MonoBehaviour {
 			else
 			{
 				cover.mainTexture = www.texture;
-				yield return new WaitForChangedResult();
-				byte[] bytes = www.bytes;
+				yield return null;
 				File.WriteAllBytes(filepath,www.bytes);
 				www.Dispose();
 			}
@@ -302,7 +301,7 @@ public class Item_Inventory : MonoBehaviour {
 					
 			DownloadIcon.gameObject.SetActive(true);
 			sm.Downloading = false;
-			EtceteraAndroid.showAlert("Error",string.Empty+www_now.error+"\nTry check your internet connection","OK");
+			EtceteraAndroid.showAlert("Error",www_now.error+"\nTry check your internet connection","OK");
 			Debug.Log("Error :"+ www_now.error);
 			yield return null;
 			

@@ -91,7 +91,7 @@ public class NotificationScript : MonoBehaviour
 			
 			int seconds = Convert.ToInt32(timeDifference.TotalSeconds);
 			
-			EtceteraAndroid.scheduleNotification ((long)seconds, "漫画王", message, string.Empty, string.Empty, -1);
+			EtceteraAndroid.scheduleNotification (seconds, "漫画王", message, string.Empty, string.Empty, -1);
 			
 			Debug.Log("Not yet reach fire date, launch notification!");
 		}

@@ -139,9 +139,7 @@ public class ScriptsManager : MonoBehaviour
 			Destroy(cover.Value);
 		}
 		CachedCover.Clear();
-		CachedCover.Clear();
 		Titles.Clear();
-		CachedCover.Clear();
 		Data.Clear();
 		CleanCachePreview();
 		firstDownload = false;
@@ -311,7 +309,6 @@ public class ScriptsManager : MonoBehaviour
 			CachedPreview.Add(ErrorImage);
 		}
 		www.Dispose();
-		www = null;
 	}
 	public IEnumerator CheckInventory()
 	{
@@ -535,13 +532,11 @@ public class ScriptsManager : MonoBehaviour
 				}
 				if (Data[book.folder].description.Contains("_And"))
 				{
-					var newdescription = Data[book.folder].description.Replace("_And", "&");
-					Data[book.folder].description = newdescription;
+					Data[book.folder].description = Data[book.folder].description.Replace("_And", "&");
 				}
 				ShopDescription.text = Data[PlayerPrefs.GetString("LatestIssue")].description;
 			}
-			string[] SKUs = skulist.ToArray();
-			GetComponent<IAP>().InitializeSKU(SKUs);
+			GetComponent<IAP>().InitializeSKU(skulist.ToArray());
 		}
 		www.Dispose();
 	}
@@ -580,7 +575,7 @@ public class ScriptsManager : MonoBehaviour
 		item.transform.localPosition = new Vector3(0, 0, 0);
 		GameObject.Find(year + "_parent").GetComponentInChildren<UIGrid>().AddChild(item.transform);
 		item.transform.localScale = new Vector3(1, 1, 1);
-		StartCoroutine((item.GetComponent<ItemShop>().SetBookCover(bookname, Data[bookname].cover_url)));
+		StartCoroutine(item.GetComponent<ItemShop>().SetBookCover(bookname, Data[bookname].cover_url));
 	}
 	public void StartDownload(string bookname)
 	{

@@ -53,7 +53,7 @@ public static class Scenes
 		sm.PreviewImagesGO.AddComponent<TweenScale>();
 		sm.PreviewImagesGO.AddComponent<TweenPosition>();
 		sm.PreviewCover = Add<UITexture>("Cover", sm.PreviewImagesGO);
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < sm.Preview.Length; i++)
 		{
 			sm.Preview[i] = Add<UITexture>("Preview" + (i + 1), sm.PreviewImagesGO);
 		}
