@@ -389,18 +389,18 @@ public class ScriptsManager : MonoBehaviour
 			List<string> skulist = new List<string>();
 			for (int i = 0; i < Titles.Count; i++)
 			{
-				XmlNode xnList = xmlDoc.SelectNodes("/books/book")[i];
+				XmlNode bookNode = xmlDoc.SelectNodes("/books/book")[i];
 				Book book = new Book();
-				book.year = xnList.SelectSingleNode("year").InnerText;
-				book.folder = xnList.SelectSingleNode("folder").InnerText;
-				book.name = xnList.SelectSingleNode("title").InnerText;
-				book.sku = xnList.SelectSingleNode("sku_android").InnerText;
-				book.totalPages = int.Parse(xnList.SelectSingleNode("totalPages").InnerText);
-				book.description = xnList.SelectSingleNode("description").InnerText;
-				book.type = xnList.SelectSingleNode("type").InnerText;
-				book.cover_url = base_url + xnList.SelectSingleNode("cover_url").InnerText;
-				book.download_url = base_url + xnList.SelectSingleNode("downloadUrl_android").InnerText;
-				string preview_baseurl = base_url + xnList.SelectSingleNode("preview").InnerText;
+				book.year = bookNode.SelectSingleNode("year").InnerText;
+				book.folder = bookNode.SelectSingleNode("folder").InnerText;
+				book.name = bookNode.SelectSingleNode("title").InnerText;
+				book.sku = bookNode.SelectSingleNode("sku_android").InnerText;
+				book.totalPages = int.Parse(bookNode.SelectSingleNode("totalPages").InnerText);
+				book.description = bookNode.SelectSingleNode("description").InnerText;
+				book.type = bookNode.SelectSingleNode("type").InnerText;
+				book.cover_url = base_url + bookNode.SelectSingleNode("cover_url").InnerText;
+				book.download_url = base_url + bookNode.SelectSingleNode("downloadUrl_android").InnerText;
+				string preview_baseurl = base_url + bookNode.SelectSingleNode("preview").InnerText;
 				book.preview_url[0] = preview_baseurl + "1.jpg";
 				book.preview_url[1] = preview_baseurl + "2.jpg";
 				book.preview_url[2] = preview_baseurl + "3.jpg";
@@ -549,12 +549,12 @@ public class ScriptsManager : MonoBehaviour
 		item.GetComponentInChildren<UILabel>().text = years;
 		item.transform.localScale = Vector3.one;
 		ItemContainerPrefab.SetActive(true);
-		GameObject hfolder = Instantiate(ItemContainerPrefab) as GameObject;
-		hfolder.transform.parent = ItemGrid.transform;
-		hfolder.name = years + "_parent";
-		hfolder.transform.localPosition = Vector3.zero;
-		hfolder.transform.localScale = Vector3.one;
-		item.GetComponentInChildren<CustomToggledObject>().activate.Add(hfolder);
+		GameObject container = Instantiate(ItemContainerPrefab) as GameObject;
+		container.transform.parent = ItemGrid.transform;
+		container.name = years + "_parent";
+		container.transform.localPosition = Vector3.zero;
+		container.transform.localScale = Vector3.one;
+		item.GetComponentInChildren<CustomToggledObject>().activate.Add(container);
 		if (years == published_year.Item(0).InnerText)
 		{
 			item.GetComponentInChildren<UIToggle>().startsActive = true;
@@ -602,19 +602,19 @@ public class ScriptsManager : MonoBehaviour
 	public void DeleteButtonOpen()
 	{
 		CloseDeleteButton.SetActive(true);
-		Item_Inventory[] deletebuttons = CollectionGrid.GetComponentsInChildren<Item_Inventory>();
-		foreach (Item_Inventory button in deletebuttons)
+		Item_Inventory[] items = CollectionGrid.GetComponentsInChildren<Item_Inventory>();
+		foreach (Item_Inventory item in items)
 		{
-			button.SendMessage("EnableDeleteButton");
+			item.SendMessage("EnableDeleteButton");
 		}
 	}
 	public void DeleteButtonsClose()
 	{
 		CloseDeleteButton.SetActive(false);
-		Item_Inventory[] deletebuttons = CollectionGrid.GetComponentsInChildren<Item_Inventory>();
-		foreach (Item_Inventory button in deletebuttons)
+		Item_Inventory[] items = CollectionGrid.GetComponentsInChildren<Item_Inventory>();
+		foreach (Item_Inventory item in items)
 		{
-			button.SendMessage("DisableDeleteButton");
+			item.SendMessage("DisableDeleteButton");
 		}
 	}
 
