@@ -6,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of shared/jobs.md, each driving the scene that the start builds through the start's commands.
+// One test a job of the app, each driving the scene that the start builds through the start's commands.
 public class JobTests : IDisposable
 {
 	const string Latest = "talrara2026_12";
